@@ -34,9 +34,9 @@ namespace Mono.Debugger.Soft
 		public CustomAttributeDataMirror[] GetCustomAttributes (bool inherit)
 		{
 			var attrs = method.GetCustomAttributesData ().AsEnumerable ();
-			var info = method as MethodInfo;
-			if (inherit && info != null && info.GetBaseDefinition () != info)
-				attrs = attrs.Concat (info.GetBaseDefinition ().GetCustomAttributesData ());
+			var baseMethod = (method as MethodInfo)?.GetBaseDefinition ();
+			if (inherit && baseMethod != null && baseMethod != method)
+				attrs = attrs.Concat (baseMethod.GetCustomAttributesData ());
 			return attrs.Select (a => new CustomAttributeDataMirror (a)).ToArray ();
 		}
 	}
