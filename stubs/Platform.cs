@@ -34,7 +34,7 @@ namespace Xamarin.MacDev
 
 		public PlatformSet (ulong bits)
 		{
-			Mac.Architecture = (PlatformArchitecture) (byte) (bits >> 56);
+			Mac.Architecture = (PlatformArchitecture) (bits >> 56);
 			Mac.Major = (byte) (bits >> 48);
 			Mac.Minor = (byte) (bits >> 40);
 		}
